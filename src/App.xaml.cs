@@ -8,21 +8,17 @@ using System.Linq;
 using System.Windows;
 using DevExpress.XtraReports.UI;
 using DevExpress.Xpf.Reports.UserDesigner;
-using DevExpress.XtraPrinting.Preview;
 using ReportDesigner.Properties;
 using DevExpress.Xpf.Core;
 using System.Globalization;
 using System.Threading;
 using DevExpress.DataAccess.ObjectBinding;
-using DevExpress.Xpf.Reports.UserDesigner.ReportExplorer;
 using DevExpress.Export;
 using System.IO;
 using DevExpress.Xpf.Core.Native;
-using DevExpress.Mvvm.UI;
 using SimulatorModel;
 using System.Data.Entity.Migrations;
 using DevExpress.Data.Filtering;
-using DevExpress.Data.Filtering.Exceptions;
 using WpfControls;
 using DevExpress.Xpf.Grid;
 using DevExpress.Mvvm;
@@ -30,7 +26,6 @@ using System.Runtime.CompilerServices;
 using System.Deployment.Application;
 using DevExpress.Utils;
 using DevExpress.Xpf.Reports.UserDesigner.XRDiagram;
-using DevExpress.Xpf.Core.Serialization;
 
 namespace ReportDesigner {
     /// <summary>

@@ -6,7 +6,6 @@ using ReportDesigner.Properties;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using DevExpress.DataAccess.ObjectBinding;
 using DevExpress.Utils.Serializing;
 using DevExpress.XtraCharts;
@@ -23,6 +22,7 @@ namespace ReportDesigner
     {
         public BaseReport()
         {
+            InitializeComponent();
         }
 
         [XtraSerializableProperty]
@@ -106,8 +106,8 @@ namespace ReportDesigner
             if (control == null) return;
             foreach (ChartTitle title in control.Titles)
             {
-                // Titles are rebuilt from this array only when units are set, since SetMeasureUnit
-                // writes into a local instead of the line.
+                // Titles are rebuilt from this array when units are set; the recorded setter also
+                // writes the line, so a replay after a unit-system change reaches the title.
                 var list = new string[title.Lines.Length];
                 for (var lineIndex = 0; lineIndex < title.Lines.Count(); lineIndex++)
                 {
@@ -117,7 +117,7 @@ namespace ReportDesigner
                     if (!localizeOnly)
                     {
                         var l = string.Empty;
-                        SetMeasureUnit(title.Lines[li1], v => l = v);
+                        SetMeasureUnit(title.Lines[li1], v => title.Lines[li1] = l = v);
                         list[li1] = l;
                     }
                 }

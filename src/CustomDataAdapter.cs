@@ -1,3 +1,5 @@
+using EFCore;
+
 namespace ReportDesigner
 {
     [DisplayNameRes(typeof(Properties.Resources), "DataAdapters")]

@@ -25,16 +25,12 @@ using DevExpress.Xpf.Reports.UserDesigner;
 using DevExpress.Xpf.Bars;
 using System.Windows.Controls.Primitives;
 using System.Reflection;
-using DevExpress.Xpf.Reports.UserDesigner.Native;
 using ReportDesigner.Properties;
 using System.IO;
-using DevExpress.Xpf.Reports.UserDesigner.ReportExplorer;
 using System.Configuration;
 using System.Threading;
 using System.Globalization;
-using Localization;
 using Microsoft.Win32;
-using DevExpress.Mvvm.UI;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Core.Native;
 using SimulatorModel;
@@ -45,19 +41,14 @@ using System.Reflection.Emit;
 using System.Data.Entity.Core.EntityClient;
 using System.Data.Entity.Infrastructure;
 using System.Windows.Threading;
-using DevExpress.Xpf.Printing.Native;
 using System.Data.Entity;
-using DevExpress.XtraPrinting.DataNodes;
 using EFCore;
 using DevExpress.DataAccess.ObjectBinding;
 using DevExpress.Mvvm;
-using DevExpress.Mvvm.Native;
 using System.Data.Entity.Migrations;
 using System.ComponentModel.Design;
 using DevExpress.Data;
-using WpfControls.DataSourceOverview;
 using System.Data.Entity.Validation;
-using DevExpress.Xpf.Reports.UserDesigner.Controls;
 using DevExpress.Xpf.Reports.UserDesigner.XRDiagram;
 using DevExpress.Utils;
 
@@ -190,6 +181,17 @@ namespace ReportDesigner {
             }
         }
 
+        /// <summary>
+        /// Attaches the popup handlers to the designer's field list once its template is loaded.
+        /// </summary>
+        private void ReportDesigner_Loaded(object sender, RoutedEventArgs e) {
+            UIElement lFieldList = FindChild(ReportDesigner, "FieldListPanel");
+            if(lFieldList != null) {
+                lFieldList.PreviewMouseMove += FieldList_PreviewMouseMove;
+                lFieldList.PreviewMouseDown += FieldList_PreviewMouseDown;
+            }
+        }
+
         private void Popup_Closed(object sender, EventArgs e) {
             // Applies the anchor saved while the popup was open, or null after a mouse press.
             tlPopup.PlacementTarget = temp;
@@ -198,7 +200,7 @@ namespace ReportDesigner {
         private void CoreContext_CurrentUnitSystemChanged(object sender, EventArgs e) {
             // The preview is rebuilt only if the report is already bound to an object; while it
             // holds only a Type, there is no data to reload.
-            if((ReportDesigner.ActiveDocument.Report.DataSource as ObjectDataSource).DataSource != null)
+            if(!((ReportDesigner.ActiveDocument.Report.DataSource as ObjectDataSource).DataSource is Type))
                 ReportDesigner.ActiveDocument.PreviewReport.CreateDocument();
         }
 
@@ -305,7 +307,7 @@ namespace ReportDesigner {
             ObjectDataSource lODS = (ReportDesigner.ActiveDocument.Report as XtraReport).DataSource as ObjectDataSource;
             // An already-bound report reopens the dialog with the current Context and rebuilds the
             // preview if a new object was chosen.
-            if(lODS.DataSource != null) {
+            if(!(lODS.DataSource is Type)) {
                 object resp = wOpenDialog.Execute(ReportsToolkit.GetDataSourceType(ReportDesigner.ActiveDocument.Report), Context);
                 if(resp != null) {
                     ReportsToolkit.SetDataSource(ReportDesigner.ActiveDocument.Report, resp);
@@ -313,7 +315,7 @@ namespace ReportDesigner {
                 }
             }
             else {
-                // lds is always null in this branch, so the preview is rebuilt only when the
+                // An unbound report holds its Type here, so the preview is rebuilt only when the
                 // demand path actually bound an object.
                 object lds = lODS.DataSource;
                 Report_DataSourceDemanded(ReportDesigner.ActiveDocument.Report, new EventArgs());

@@ -9,7 +9,7 @@ using DevExpress.DataAccess.ObjectBinding;
 using System.Linq;
 using DataAdapters;
 using SimulatorModel;
-using SimulatorModel.SimulatorContext;
+using static SimulatorModel.SimulatorContext;
 using EFCore;
 using DevExpress.XtraPrinting;
 using System.IO;
@@ -23,7 +23,7 @@ namespace ReportDesigner
     public static class ReportsToolkit
     {
         //Data source
-        public static Type GetDataSourceType(XtraReport aReport)
+        public static Type GetDataSourceType(this XtraReport aReport)
         {
             if (aReport.DataSource is ObjectDataSource)
             {
@@ -54,7 +54,7 @@ namespace ReportDesigner
         /// is set into it. When it is an adapter instance, that instance is kept and only its
         /// DataSource is replaced.
         /// </summary>
-        public static void SetDataSource(XtraReport aReport, object dataSource)
+        public static void SetDataSource(this XtraReport aReport, object dataSource)
         {
             if (aReport.DataSource is ObjectDataSource)
             {

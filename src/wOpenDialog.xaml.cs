@@ -1,4 +1,3 @@
-using DevExpress.Mvvm.UI;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
 using EFCore;

@@ -1,5 +1,4 @@
 using System.Drawing.Design;
-using DevExpress.XtraReports.Serialization;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraReports.Native;
 using DevExpress.Utils.Serializing;
