@@ -186,13 +186,12 @@ namespace ReportDesigner
         #region HCSummaryTable_BeforePrint
         public static void FillTable<T>(IEnumerable<T> aDataSource, XRTable aTable, int aFromRow, int aToRow, params Func<T, object>[] aValues)
         {
-            // Once the source runs out, Current is null (default), which ends the fill. A null
-            // element in the middle also stops the fill early. Rows from aFromRow to aToRow
-            // inclusive are filled, and each row has one cell per selector.
+            // The fill ends when MoveNext reports the source has run out. A null element in the
+            // middle also stops the fill early. Rows from aFromRow to aToRow inclusive are filled,
+            // and each row has one cell per selector.
             var lEnumerator = aDataSource.GetEnumerator();
-            lEnumerator.MoveNext();
             int lRow = aFromRow;
-            while (lRow <= aToRow)
+            while (lRow <= aToRow && lEnumerator.MoveNext())
             {
                 if (lEnumerator.Current == null)
                 {
@@ -206,7 +205,6 @@ namespace ReportDesigner
                     lTableRow.Cells[lColumn].Text = lValue(lEnumerator.Current).ToString();
                     lColumn++;
                 }
-                lEnumerator.MoveNext();
                 lRow++;
             }
         }
@@ -389,8 +387,8 @@ namespace ReportDesigner
             lAxis.WholeRange.MaxValue = (chart.Diagram as XYDiagram).AxisX.VisualRange.MaxValue;
             if (container != null)
             {
-                // The handler is added on each call that has a container, so repeated calls on the
-                // same chart subscribe it more than once.
+                // Removed first, so repeated calls on the same chart subscribe it only once.
+                chart.AfterPrint -= Chart_AfterPrint;
                 chart.AfterPrint += Chart_AfterPrint;
                 chart.Tag = new LithInfo() { DataSource = DataSource, depth = depth, pane = lPane, axis = lAxis, container = container };
             }

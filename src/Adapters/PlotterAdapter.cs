@@ -158,7 +158,7 @@ namespace ReportDesigner.Adapters
                 {
                     insideCasingSeries = InitializeSeries(detail.MudPortion, chart);
                     // Only the first series of each mud appears in the legend.
-                    insideCasingSeries.ShowInLegend = prevMud == null || prevMud.MudPortion != detail.MudPortion;
+                    insideCasingSeries.ShowInLegend = !chart.Series.Cast<Series>().Any(s => s != insideCasingSeries && s.Tag == detail.MudPortion);
                     if (detail.Location == InsideWellLocation.AnnulasWP)
                     {
                         outsideCasingSeries = InitializeSeries(detail.MudPortion, chart);
