@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Linq;
 using DevExpress.Charts.Native;
 using DevExpress.Utils;
+using DevExpress.XtraReports.UI;
 
 namespace DevExpress.XtraCharts
 {
@@ -49,14 +50,7 @@ namespace DevExpress.XtraCharts
             if (dataSource == null) return;
             var items = dataSource is IEnumerable e && !(dataSource is string) ? e.Cast<object>() : new[] { dataSource };
             foreach (var i in items)
-                Points.Add(new SeriesPoint(Member(i, argumentMember), valueMembers.Select(m => Convert.ToDouble(Member(i, m))).ToArray()));
-        }
-
-        static object Member(object o, string n)
-        {
-            var t = o.GetType();
-            var p = t.GetProperty(n);
-            return p != null ? p.GetValue(o, null) : t.GetField(n)?.GetValue(o);
+                Points.Add(new SeriesPoint(Engine.Path(i, argumentMember), valueMembers.Select(m => Convert.ToDouble(Engine.Path(i, m))).ToArray()));
         }
 
         public override ChartElement Clone()
@@ -103,7 +97,6 @@ namespace DevExpress.XtraCharts
         public Palette(string name, PaletteScaleMode mode, PaletteEntry[] entries) { Name = name; ScaleMode = mode; this.entries = entries; }
         public string Name { get; }
         public PaletteScaleMode ScaleMode { get; }
-        public int Count => entries.Length;
         // Indexes outside the entries wrap around (a negative one too).
         public PaletteEntry this[int i] => entries[(i % entries.Length + entries.Length) % entries.Length];
     }
