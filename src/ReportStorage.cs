@@ -191,7 +191,7 @@ namespace ReportDesigner
 
                             if (!string.IsNullOrEmpty((lReport as BaseReport).DisplayName))
                             {
-                                (lReport as BaseReport).Localize((lReport as BaseReport).DisplayName, v => lDisplayName = v);
+                                (lReport as BaseReport).Localize(lDisplayName = (lReport as BaseReport).DisplayName, v => lDisplayName = v);
                             }
 
                             availableReports.Add(new ReportInfo()

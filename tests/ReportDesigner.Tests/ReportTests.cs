@@ -225,7 +225,9 @@ namespace ReportDesigner.Tests
             var nested = Fixtures.Report(typeof(Project));
             nested.Nested = true;
             nested.SaveLayoutToXml(Path.Combine(folder, "nested.repx"));
-            Fixtures.Report(typeof(SimulationProcess)).SaveLayoutToXml(Path.Combine(folder, "process.repx"));
+            var processReport = Fixtures.Report(typeof(SimulationProcess));
+            processReport.DisplayName = "Mode test";
+            processReport.SaveLayoutToXml(Path.Combine(folder, "process.repx"));
             Fixtures.Report<XtraReport>(typeof(Project)).SaveLayoutToXml(Path.Combine(folder, "plain.repx"));
 
             Assert.IsType<BaseReport>(storage.Load("project.repx", null));
@@ -240,6 +242,7 @@ namespace ReportDesigner.Tests
             var test = new TrippingModeTest { Calculator = new SimulationProcess() };
             var forTest = ReportStorage.GetReports(test, folder).Single();
             Assert.Equal(typeof(SimulationProcess), forTest.DataSourceType);
+            Assert.Equal("Mode test", forTest.DisplaName);
             Assert.Same(test.Calculator, forTest.Translator.DynamicInvoke(test));
         }
 
