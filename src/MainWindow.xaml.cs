@@ -167,11 +167,12 @@ namespace ReportDesigner {
                 var tttt = TLC.View.GetCellElementByMouseEventArgs(e);
                 LightweightCellEditor curCell = tttt as LightweightCellEditor;
 
-                // If the popup is closed, it anchors to the new cell at once. If it is open, the
+                // If the popup is closed, it anchors to the new cell and opens there. If it is open, the
                 // anchor is cleared and the cell is kept in temp for Popup_Closed to apply.
                 if(curCell != tlPopup.PlacementTarget) {
                     if(!tlPopup.IsOpen) {
                         tlPopup.PlacementTarget = curCell as UIElement;
+                        tlPopup.IsOpen = curCell != null;
                     }
                     else {
                         temp = curCell as UIElement;
