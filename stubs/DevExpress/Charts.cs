@@ -1,6 +1,5 @@
 // Stands in for DevExpress 18.1 XtraCharts and XRChart: charts as data containers (series, views, diagram, axes, strips, palette).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
@@ -47,9 +46,7 @@ namespace DevExpress.XtraCharts
         public void BindToData(object dataSource, string argumentMember, params string[] valueMembers)
         {
             Points.Clear();
-            if (dataSource == null) return;
-            var items = dataSource is IEnumerable e && !(dataSource is string) ? e.Cast<object>() : new[] { dataSource };
-            foreach (var i in items)
+            foreach (var i in Engine.Rows(dataSource))
                 Points.Add(new SeriesPoint(Engine.Path(i, argumentMember), valueMembers.Select(m => Convert.ToDouble(Engine.Path(i, m))).ToArray()));
         }
 
