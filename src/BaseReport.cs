@@ -6,6 +6,7 @@ using ReportDesigner.Properties;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using DevExpress.DataAccess.ObjectBinding;
 using DevExpress.Utils.Serializing;
 using DevExpress.XtraCharts;
@@ -51,13 +52,15 @@ namespace ReportDesigner
             if (string.IsNullOrEmpty(aText)) return;
             var lEndsOfWord = new char[4] {' ', ':', ',', '<'};
             // Only the first prefix found in the text is handled per call; the recursive call
-            // below picks up any further keys.
-            var i = LocalizationResources.FirstOrDefault(t => aText.Contains(t.Key + ":"));
+            // below picks up any further keys. A prefix counts only at the start of a word, so
+            // "Details:" holds no "ls:" key.
+            var i = LocalizationResources.FirstOrDefault(t => Regex.IsMatch(aText, @"\b" + t.Key + ":"));
             if (!string.IsNullOrEmpty(i.Key))
             {
                 // The resource name starts right after the first "key:" in the text, e.g. "Speed
                 // rep:Velocity, m/s" gives "Velocity, m/s" here.
-                string lResText = aText.Substring(aText.IndexOf(i.Key + ":") + (i.Key + ":").Length);
+                var lKey = Regex.Match(aText, @"\b" + i.Key + ":");
+                string lResText = aText.Substring(lKey.Index + lKey.Length);
                 // The name ends at the first space, colon, comma or '<'; with none of these it
                 // runs to the end of the text.
                 var lEndOfWord = lResText.FirstOrDefault(t => lEndsOfWord.Contains(t));
@@ -92,7 +95,7 @@ namespace ReportDesigner
                     }
                 }
                 // Every occurrence of this same key is replaced at once.
-                var lText = aText.Replace(i.Key + ":" + lResName, lResValue);
+                var lText = Regex.Replace(aText, @"\b" + i.Key + ":" + Regex.Escape(lResName), m => lResValue);
                 // Recursion handles the next key; it ends once no "key:" prefix remains. If a
                 // resource value itself contains a matching "key:" whose replacement leaves it in
                 // place, this never ends.

@@ -87,7 +87,7 @@ namespace ReportDesigner
         /// </summary>
         private string GetReportID(string path)
         {
-            if (path.Contains(WorkingFolder))
+            if (path.StartsWith(WorkingFolder + "\\"))
                 return path.Remove(0, WorkingFolder.Length + 1);
             else
                 return path;
@@ -121,7 +121,7 @@ namespace ReportDesigner
             lDlg.DefaultExt = ".repx";
             lDlg.Filter = string.Format("{0} (.repx)|*.repx", Resources.ReportFiles);
 
-            if (!string.IsNullOrEmpty(reportID) && !reportID.Contains(WorkingFolder))
+            if (!string.IsNullOrEmpty(reportID) && !reportID.StartsWith(WorkingFolder + "\\"))
             {
                 lDlg.FileName = reportID;
             }
@@ -207,8 +207,9 @@ namespace ReportDesigner
 
             List<ReportInfo> lRet = new List<ReportInfo>();
 
-            // Reports whose data source type matches exactly get an identity translator.
-            lRet.AddRange(availableReports.Where(t => t.DataSourceType.Equals(dataSource.GetType())));
+            // Reports whose data source type matches exactly get an identity translator. Each call
+            // lists copies of the cached entries, so its translators stay its own.
+            lRet.AddRange(availableReports.Where(t => t.DataSourceType.Equals(dataSource.GetType())).Select(t => t.Copy()));
 
             Func<CustomEFObject, CustomEFObject> lDirect = from => from;
 
@@ -218,10 +219,8 @@ namespace ReportDesigner
             // built on its return type.
             foreach (var ltranslator in translators.Where(t => t.Method.GetParameters()[0].ParameterType.Equals(dataSource.GetType())))
             {
-                var lItems = availableReports.Where(t => t.DataSourceType.Equals(ltranslator.Method.ReturnType)).ToList();
+                var lItems = availableReports.Where(t => t.DataSourceType.Equals(ltranslator.Method.ReturnType)).Select(t => t.Copy()).ToList();
 
-                // These ReportInfo objects are shared in the static cache, so assigning Translator
-                // here replaces the value set by earlier calls.
                 lItems.ForEach(t => t.Translator = ltranslator);
 
                 lRet.AddRange(lItems);
@@ -260,5 +259,7 @@ namespace ReportDesigner
         public Type DataSourceType { get; set; }
 
         public MulticastDelegate Translator { get; internal set; }
+
+        internal ReportInfo Copy() => (ReportInfo)MemberwiseClone();
     }
 }

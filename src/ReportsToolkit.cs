@@ -498,12 +498,9 @@ namespace ReportDesigner
                 lPicture.TopF = Convert.ToSingle(lInfo.container.HeightF * ((double)strip.MinLimit.AxisValue / lInfo.depth));
                 lPicture.WidthF = Convert.ToSingle(lInfo.container.WidthF);
                 lPicture.HeightF = Convert.ToSingle(lInfo.container.HeightF * (((double)strip.MaxLimit.AxisValue - (double)strip.MinLimit.AxisValue) / lInfo.depth));
-                // The picture bytes are decoded while the stream is open, and the stream is
-                // disposed after the image is created.
-                using (MemoryStream lStream = new MemoryStream((strip.Tag as Rock)._Picture))
-                {
-                    lPicture.Image = System.Drawing.Image.FromStream(lStream);
-                }
+                // The stream is left open, since an image reads its stream for as long as it lives.
+                MemoryStream lStream = new MemoryStream((strip.Tag as Rock)._Picture);
+                lPicture.Image = System.Drawing.Image.FromStream(lStream);
             }
         }
         #endregion

@@ -28,7 +28,7 @@ namespace ReportDesigner
                     if (interval == DataSource.Interval)
                     {
                         // This instance is never used; only the plain interval is added below.
-                        var inv = new InvestigatedInterval(interval._TopMD, DataSource.WellConstruction._HoleDepth, interval);
+                        var inv = new InvestigatedInterval(interval._TopMD, DataSource.WellConstruction?._HoleDepth ?? interval._BottomMD, interval);
                         // The current interval ends the scan, so intervals after it in
                         // DrilledIntervals are never listed, and only its first casing section is
                         // taken.
@@ -70,8 +70,6 @@ namespace ReportDesigner
 
         public class InvestigatedInterval : DrillingInterval
         {
-            double _From;
-
             /// <summary>
             /// Copies the source interval except CasingString, then replaces the depth range with
             /// top and bottom.
@@ -79,7 +77,7 @@ namespace ReportDesigner
             public InvestigatedInterval(double top, double bottom, DrillingInterval DataSource)
             {
                 ReadFrom((CustomEFObject)DataSource, new ReadContext(this, DataSource.Context), (o, p) => p.Equals(nameof(CasingString)));
-                _From = top;
+                base._TopMD = top;
                 base._BottomMD = bottom;
             }
         }

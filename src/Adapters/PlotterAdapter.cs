@@ -129,9 +129,10 @@ namespace ReportDesigner.Adapters
             (series.View as RangeAreaSeriesView).Marker2Visibility = DefaultBoolean.False;
             series.LabelsVisibility = DefaultBoolean.False;
             // Colour follows the mud's position in PumpedMuds, so the same fluid keeps its colour
-            // across series; -1 when it is not in the list.
+            // across series; -1 when it is not in the list. The position cycles through the
+            // palette, so -1 takes its last entry.
             int index = DataSource.PumpedMuds.IndexOf(aMudPortion);
-            series.View.Color = palette[index].Color;
+            series.View.Color = palette[(index % palette.Count + palette.Count) % palette.Count].Color;
             (series.View as RangeAreaSeriesView).Transparency = 135;
             series.LegendText = aMudPortion.FluidType != null ? aMudPortion.FluidType.Name : "Unknown";
             chart.Series.Add(series);

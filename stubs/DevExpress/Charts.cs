@@ -94,8 +94,8 @@ namespace DevExpress.XtraCharts
         public Palette(string name, PaletteScaleMode mode, PaletteEntry[] entries) { Name = name; ScaleMode = mode; this.entries = entries; }
         public string Name { get; }
         public PaletteScaleMode ScaleMode { get; }
-        // Indexes outside the entries wrap around (a negative one too).
-        public PaletteEntry this[int i] => entries[(i % entries.Length + entries.Length) % entries.Length];
+        public int Count => entries.Length;
+        public PaletteEntry this[int i] => entries[i];
     }
 
     public class ChartTitle { public string[] Lines { get; set; } = new string[0]; }

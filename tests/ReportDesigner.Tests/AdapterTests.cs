@@ -95,6 +95,11 @@ namespace ReportDesigner.Tests
             adapter.DisplayFluids(chart);
             Assert.Same(own, chart.Series[0]);
             Assert.Equal(6, chart.Series.Count);
+
+            // A mud that is not in the pumped list (index -1) cycles round to the last entry.
+            process.FluidsInHole.Add(Fluid(new MudPortion(), InsideWellLocation.Annulas, 400, 500));
+            adapter.DisplayFluids(chart);
+            Assert.Equal(Color.Brown, chart.Series.Last().View.Color);
         }
 
         [Fact]
@@ -118,6 +123,11 @@ namespace ReportDesigner.Tests
             rows = new SPWellConstruction { DataSource = process }.Data;
             Assert.Equal(pipes, rows.Select(r => r.DrillStringComponent));
             Assert.All(rows, r => Assert.Null(r.Interval ?? (object)r.CasingSection));
+
+            process.Interval = i2;
+            process.WellConstruction = null;
+            rows = new SPWellConstruction { DataSource = process }.Data;
+            Assert.Equal(new[] { "I1", null, "I2" }, rows.Select(r => r.Interval?.Name));
         }
 
         [Fact]

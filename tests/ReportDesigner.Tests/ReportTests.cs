@@ -85,6 +85,8 @@ namespace ReportDesigner.Tests
                 Assert.Equal("Depth, m", text);
                 report.Localize("sm:DrillString and rep:Plotter: ls:Depth<br>", v => text = v);
                 Assert.Equal("Drill string and Plotter: Depth<br>", text);
+                report.Localize("Details: ls:Depth", v => text = v);
+                Assert.Equal("Details: Depth", text);
                 report.Localize("sm:NoSuchKey", v => text = v);
                 Assert.Equal("NoSuchKey", text);
             }
@@ -239,10 +241,12 @@ namespace ReportDesigner.Tests
             Assert.Equal("Tiefe", forProject.DisplaName);
             Assert.Same(project, forProject.Translator.DynamicInvoke(project));
 
-            var test = new TrippingModeTest { Calculator = new SimulationProcess() };
+            var test = new DrillingModeTest { Calculator = new SimulationProcess() };
             var forTest = ReportStorage.GetReports(test, folder).Single();
             Assert.Equal(typeof(SimulationProcess), forTest.DataSourceType);
             Assert.Equal("Mode test", forTest.DisplaName);
+            Assert.Same(test.Calculator, forTest.Translator.DynamicInvoke(test));
+            ReportStorage.GetReports(new TrippingModeTest(), folder);
             Assert.Same(test.Calculator, forTest.Translator.DynamicInvoke(test));
         }
 
