@@ -199,9 +199,10 @@ namespace ReportDesigner {
         }
 
         private void CoreContext_CurrentUnitSystemChanged(object sender, EventArgs e) {
-            // The preview is rebuilt only if the report is already bound to an object; while it
-            // holds only a Type, there is no data to reload.
-            if(!((ReportDesigner.ActiveDocument.Report.DataSource as ObjectDataSource).DataSource is Type))
+            // The preview is rebuilt only if an open report is already bound to an object; while it
+            // holds only a Type, or has no object data source, there is no data to reload.
+            ObjectDataSource lODS = ReportDesigner.ActiveDocument?.Report.DataSource as ObjectDataSource;
+            if(lODS != null && !(lODS.DataSource is Type))
                 ReportDesigner.ActiveDocument.PreviewReport.CreateDocument();
         }
 
@@ -232,12 +233,17 @@ namespace ReportDesigner {
             // restored afterwards.
             var lCI = Thread.CurrentThread.CurrentUICulture;
             Thread.CurrentThread.CurrentUICulture = new CultureInfo("en", true);
-            (ReportDesigner.ActiveDocument.Report as BaseReport).Localize();
-            Thread.CurrentThread.CurrentUICulture = lCI;
+            try {
+                (ReportDesigner.ActiveDocument?.Report as BaseReport)?.Localize();
+            }
+            finally {
+                Thread.CurrentThread.CurrentUICulture = lCI;
+            }
         }
 
         public void EditLocalStrings() {
-            LocalStringsEditor.Execute(ReportDesigner.ActiveDocument.Report as BaseReport);
+            if(ReportDesigner.ActiveDocument?.Report is BaseReport lReport)
+                LocalStringsEditor.Execute(lReport);
         }
 
         public ICommand ConfigureDB { get; private set; }
@@ -306,6 +312,9 @@ namespace ReportDesigner {
 
         private void openDataSource() {
             ObjectDataSource lODS = (ReportDesigner.ActiveDocument.Report as XtraReport).DataSource as ObjectDataSource;
+            // A report without an object data source has no object to pick.
+            if(lODS == null)
+                return;
             // An already-bound report reopens the dialog with the current Context and rebuilds the
             // preview if a new object was chosen.
             if(!(lODS.DataSource is Type)) {
