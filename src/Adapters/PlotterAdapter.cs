@@ -88,8 +88,9 @@ namespace ReportDesigner.Adapters
                 {
                     FlowModes.Add(new FlowMode { Depth = macro.MD, Laminar = macro.InsideAnnulas.CriticalVelocity, Turbulent = velocity - macro.InsideAnnulas.CriticalVelocity });
                     // The point at or below bit depth is still added, so the plot reaches the bit
-                    // before the loop stops.
-                    if (macro._MD >= DataSource.WellConstruction._BitDepth)
+                    // before the loop stops. With no well construction there is no bit, and every
+                    // point is added.
+                    if (macro._MD >= DataSource.WellConstruction?._BitDepth)
                     {
                         break;
                     }

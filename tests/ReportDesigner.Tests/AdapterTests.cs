@@ -58,6 +58,11 @@ namespace ReportDesigner.Tests
             process.DataByDepth.ForEach(d => d.InsideAnnulas.MudVelocity = 4);
             adapter.DataSource = process;
             Assert.All(adapter.FlowModes, f => Assert.Equal(4, f.Laminar + f.Turbulent));
+
+            // With no well construction there is no bit depth, and every point is plotted.
+            process.WellConstruction = null;
+            adapter.DataSource = process;
+            Assert.Equal(4, adapter.FlowModes.Count);
         }
 
         static MudDetail Fluid(MudPortion mud, InsideWellLocation at, double top, double bottom) =>
