@@ -139,18 +139,18 @@ namespace ReportDesigner {
         /// Holds the cell the popup should anchor to once it closes, because its anchor is not
         /// moved while it is open.
         /// </summary>
-        UIElement temp = null;
+        UIElement pendingPlacementTarget = null;
         private void FieldList_PreviewMouseDown(object sender, MouseButtonEventArgs e) {
             // A click drops any pending anchor, so the popup does not reappear on the old cell.
-            temp = null;
+            pendingPlacementTarget = null;
             tlPopup.PlacementTarget = null;
         }
 
         private void FieldList_PreviewMouseMove(object sender, MouseEventArgs e) {
             // Finds FieldListPanel in the designer's dock layout, then its TreeListControl, then
             // the row under the mouse.
-            var lFielListPanel = DockLayoutManagerExtension.GetItem(LayoutTreeHelper.GetVisualChildren(ReportDesigner).OfType<DevExpress.Xpf.Docking.DockLayoutManager>().First(), "FieldListPanel");
-            TreeListControl TLC = LayoutHelper.FindElementByType((FrameworkElement)lFielListPanel, typeof(TreeListControl)) as TreeListControl;
+            var lFieldListPanel = DockLayoutManagerExtension.GetItem(LayoutTreeHelper.GetVisualChildren(ReportDesigner).OfType<DevExpress.Xpf.Docking.DockLayoutManager>().First(), "FieldListPanel");
+            TreeListControl TLC = LayoutHelper.FindElementByType((FrameworkElement)lFieldListPanel, typeof(TreeListControl)) as TreeListControl;
             int rh = (TLC.View.CalcHitInfo(e.GetPosition(TLC))).RowHandle;
             object tag = TLC.GetRow(rh);
             if(TLC != null && TLC.Columns.Count > 0) {
@@ -164,18 +164,17 @@ namespace ReportDesigner {
                     tlPopup.Child = FindResource("dsPopup") as UIElement;
                 else
                     tlPopup.Child = FindResource("flPopup") as UIElement;
-                var tttt = TLC.View.GetCellElementByMouseEventArgs(e);
-                LightweightCellEditor curCell = tttt as LightweightCellEditor;
+                LightweightCellEditor curCell = TLC.View.GetCellElementByMouseEventArgs(e) as LightweightCellEditor;
 
                 // If the popup is closed, it anchors to the new cell and opens there. If it is open, the
-                // anchor is cleared and the cell is kept in temp for Popup_Closed to apply.
+                // anchor is cleared and the cell is kept in pendingPlacementTarget for Popup_Closed to apply.
                 if(curCell != tlPopup.PlacementTarget) {
                     if(!tlPopup.IsOpen) {
-                        tlPopup.PlacementTarget = curCell as UIElement;
+                        tlPopup.PlacementTarget = curCell;
                         tlPopup.IsOpen = curCell != null;
                     }
                     else {
-                        temp = curCell as UIElement;
+                        pendingPlacementTarget = curCell;
                         tlPopup.PlacementTarget = null;
                     }
                 }
@@ -195,7 +194,7 @@ namespace ReportDesigner {
 
         private void Popup_Closed(object sender, EventArgs e) {
             // Applies the anchor saved while the popup was open, or null after a mouse press.
-            tlPopup.PlacementTarget = temp;
+            tlPopup.PlacementTarget = pendingPlacementTarget;
         }
 
         private void CoreContext_CurrentUnitSystemChanged(object sender, EventArgs e) {

@@ -57,13 +57,13 @@ namespace ReportDesigner
                     interval = investigated[i].Key;
                     section = investigated[i].Value;
                 }
-                WCPipeSection piepSection = null;
+                WCPipeSection pipeSection = null;
                 if (DataSource.WellConstruction != null)
                     if (DataSource.WellConstruction.PipeSections.Count > i)
-                        piepSection = DataSource.WellConstruction.PipeSections[i];
-                if (piepSection == null && interval == null && section == null)
+                        pipeSection = DataSource.WellConstruction.PipeSections[i];
+                if (pipeSection == null && interval == null && section == null)
                     break;
-                Data.Add(new WSRecord(interval, section, piepSection));
+                Data.Add(new WSRecord(interval, section, pipeSection));
                 i++;
             }
         }
