@@ -54,12 +54,12 @@ namespace ReportDesigner
             // Only the first prefix found in the text is handled per call; the recursive call
             // below picks up any further keys. A prefix counts only at the start of a word, so
             // "Details:" holds no "ls:" key.
-            var i = LocalizationResources.FirstOrDefault(t => Regex.IsMatch(aText, @"\b" + t.Key + ":"));
-            if (!string.IsNullOrEmpty(i.Key))
+            var lResource = LocalizationResources.FirstOrDefault(t => Regex.IsMatch(aText, @"\b" + t.Key + ":"));
+            if (!string.IsNullOrEmpty(lResource.Key))
             {
                 // The resource name starts right after the first "key:" in the text, e.g. "Speed
                 // rep:Velocity, m/s" gives "Velocity, m/s" here.
-                var lKey = Regex.Match(aText, @"\b" + i.Key + ":");
+                var lKey = Regex.Match(aText, @"\b" + lResource.Key + ":");
                 string lResText = aText.Substring(lKey.Index + lKey.Length);
                 // The name ends at the first space, colon, comma or '<'; with none of these it
                 // runs to the end of the text.
@@ -69,7 +69,7 @@ namespace ReportDesigner
                 string lResValue = lResName;
                 // "ls" has no resource type; its values come from the Localizations list stored
                 // with the report.
-                if (i.Key.Equals("ls"))
+                if (lResource.Key.Equals("ls"))
                 {
                     // An entry whose culture name is contained in the current UI culture name
                     // wins, so "de" matches "de-DE"; an entry with no culture name is the
@@ -88,14 +88,14 @@ namespace ReportDesigner
                 {
                     // For "sm" and "rep" the name must be a static property of the resource class;
                     // an unknown name leaves the key text as it is.
-                    var lProp = i.Value.GetProperty(lResName);
+                    var lProp = lResource.Value.GetProperty(lResName);
                     if (lProp != null)
                     {
                         lResValue = lProp.GetValue(null, null).ToString();
                     }
                 }
                 // Every occurrence of this same key is replaced at once.
-                var lText = Regex.Replace(aText, @"\b" + i.Key + ":" + Regex.Escape(lResName), m => lResValue);
+                var lText = Regex.Replace(aText, @"\b" + lResource.Key + ":" + Regex.Escape(lResName), m => lResValue);
                 // Recursion handles the next key; it ends once no "key:" prefix remains. If a
                 // resource value itself contains a matching "key:" whose replacement leaves it in
                 // place, this never ends.
@@ -483,30 +483,30 @@ namespace ReportDesigner
         /// </summary>
         public void Merge(string reportId, string path, string parentBookmark, string bookMark)
         {
-            var r = new ReportStorage();
-            var l = r.Load("Containers\\Landscape.repx", null);
+            var lStorage = new ReportStorage();
+            var lContainer = lStorage.Load("Containers\\Landscape.repx", null);
 
-            var lb = l.FindControl("lHeader", true) as XRLabel;
-            if (lb != null)
+            var lHeader = lContainer.FindControl("lHeader", true) as XRLabel;
+            if (lHeader != null)
             {
                 Localize(bookMark, v => bookMark = v);
-                lb.Bookmark = lb.Text = bookMark;
+                lHeader.Bookmark = lHeader.Text = bookMark;
             }
 
-            var subr = l.FindControl("srReport", true) as XRSubreport;
-            if (subr != null)
+            var lSubreport = lContainer.FindControl("srReport", true) as XRSubreport;
+            if (lSubreport != null)
             {
-                subr.ReportSource = r.Load(reportId, null);
+                lSubreport.ReportSource = lStorage.Load(reportId, null);
             }
 
-            var d = ReportsToolkit.GetDataSource(this);
+            var lData = ReportsToolkit.GetDataSource(this);
             // An empty path passes this report's whole data source to the merged report.
-            if (d != null && !string.IsNullOrEmpty(path)) d = d.GetValue(path);
-            ReportsToolkit.SetDataSource(l, d);
+            if (lData != null && !string.IsNullOrEmpty(path)) lData = lData.GetValue(path);
+            ReportsToolkit.SetDataSource(lContainer, lData);
 
 
-            l.CreateDocument();
-            Pages.AddRange(l.Pages);
+            lContainer.CreateDocument();
+            Pages.AddRange(lContainer.Pages);
 
             // Pages appended from another document would otherwise restart numbering.
             PrintingSystem.ContinuousPageNumbering = true;
@@ -518,10 +518,10 @@ namespace ReportDesigner
             if (lbmNode == null) return;
             // Each node is removed from the merged document before being reattached under the
             // parent, so the loop ends once that list is empty.
-            while (l.PrintingSystem.Document.BookmarkNodes.Count > 0)
+            while (lContainer.PrintingSystem.Document.BookmarkNodes.Count > 0)
             {
-                var lbm = l.PrintingSystem.Document.BookmarkNodes[0];
-                l.PrintingSystem.Document.BookmarkNodes.Remove(lbm);
+                var lbm = lContainer.PrintingSystem.Document.BookmarkNodes[0];
+                lContainer.PrintingSystem.Document.BookmarkNodes.Remove(lbm);
                 PrintingSystem.Document.BookmarkNodes.Remove(lbm);
                 lbmNode.Nodes.Add(lbm);
             }
@@ -533,13 +533,13 @@ namespace ReportDesigner
         /// </summary>
         public void Merge_NC(string reportId, string path, string parentBookmark)
         {
-            var r = new ReportStorage();
-            var l = r.Load(reportId, null);
-            var d = ReportsToolkit.GetDataSource(this);
-            if (d != null && !string.IsNullOrEmpty(path)) d = d.GetValue(path);
-            ReportsToolkit.SetDataSource(l, d);
+            var lStorage = new ReportStorage();
+            var lReport = lStorage.Load(reportId, null);
+            var lData = ReportsToolkit.GetDataSource(this);
+            if (lData != null && !string.IsNullOrEmpty(path)) lData = lData.GetValue(path);
+            ReportsToolkit.SetDataSource(lReport, lData);
 
-            foreach (Parameter p in l.Parameters)
+            foreach (Parameter p in lReport.Parameters)
             {
                 var lp = ParameterHelper.GetByName(Parameters, p.Name);
                 if (lp != null)
@@ -549,18 +549,18 @@ namespace ReportDesigner
             }
 
 
-            l.CreateDocument();
-            Pages.AddRange(l.Pages);
+            lReport.CreateDocument();
+            Pages.AddRange(lReport.Pages);
 
             PrintingSystem.ContinuousPageNumbering = true;
 
             var lbmNode = PrintingSystem.Document.BookmarkNodes.Cast<BookmarkNode>()
                 .FirstOrDefault(t => t.Text.Equals(parentBookmark));
             if (lbmNode == null) return;
-            while (l.PrintingSystem.Document.BookmarkNodes.Count > 0)
+            while (lReport.PrintingSystem.Document.BookmarkNodes.Count > 0)
             {
-                var lbm = l.PrintingSystem.Document.BookmarkNodes[0];
-                l.PrintingSystem.Document.BookmarkNodes.Remove(lbm);
+                var lbm = lReport.PrintingSystem.Document.BookmarkNodes[0];
+                lReport.PrintingSystem.Document.BookmarkNodes.Remove(lbm);
                 PrintingSystem.Document.BookmarkNodes.Remove(lbm);
                 lbmNode.Nodes.Add(lbm);
             }

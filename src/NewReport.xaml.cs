@@ -68,12 +68,12 @@ namespace ReportDesigner
             if (dialog == true)
             {
                 var report = new BaseReport();
-                var o = new ObjectDataSource();
+                var dataSource = new ObjectDataSource();
                 // The data source holds only the chosen type, not an instance, so the report is
                 // designed against its schema.
-                o.DataSource = (nr.tlc.SelectedItem as ReportType)._Type;
-                report.ComponentStorage.Add(o);
-                report.DataSource = o;
+                dataSource.DataSource = (nr.tlc.SelectedItem as ReportType)._Type;
+                report.ComponentStorage.Add(dataSource);
+                report.DataSource = dataSource;
                 return report;
             }
             return null;

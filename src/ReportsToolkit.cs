@@ -140,20 +140,20 @@ namespace ReportDesigner
             // substitution as labels and cells.
             if (sender is XRChart && (sender as XRChart).Diagram is XYDiagram)
             {
-                var t = (Action<Axis>)((aAxis) =>
+                Action<Axis> processAxis = (aAxis) =>
                 {
                     SetMeasureUnit(aAxis.Title.Text, (v) => aAxis.Title.Text = v);
-                });
+                };
 
-                t(((sender as XRChart).Diagram as XYDiagram).AxisX);
+                processAxis(((sender as XRChart).Diagram as XYDiagram).AxisX);
                 foreach (Axis lAxis in ((sender as XRChart).Diagram as XYDiagram).SecondaryAxesX)
                 {
-                    t(lAxis);
+                    processAxis(lAxis);
                 }
-                t(((sender as XRChart).Diagram as XYDiagram).AxisY);
+                processAxis(((sender as XRChart).Diagram as XYDiagram).AxisY);
                 foreach (Axis lAxis in ((sender as XRChart).Diagram as XYDiagram).SecondaryAxesY)
                 {
-                    t(lAxis);
+                    processAxis(lAxis);
                 }
             }
         }
@@ -316,7 +316,7 @@ namespace ReportDesigner
             if (drillString == null || depth <= 0)
                 return;
             bool lSwitch = false;
-            var List = new List<HoleElement>();
+            var lElements = new List<HoleElement>();
 
             // Sections are walked from the highest position down and the points are inserted at
             // the front. The list therefore ends up ordered by increasing depth. Each section adds
@@ -327,7 +327,7 @@ namespace ReportDesigner
 
                 // The label alternates between the N and P sides, so neighbouring section labels
                 // fall on opposite halves of the chart.
-                List.Insert(0, new HoleElement() { ID = lSection._Pipe.ID, OD = lSection._Pipe.OD, Depth = depth, Name_N = (lSwitch ? lLabel : string.Empty), Name_P = (!lSwitch ? lLabel : string.Empty) });
+                lElements.Insert(0, new HoleElement() { ID = lSection._Pipe.ID, OD = lSection._Pipe.OD, Depth = depth, Name_N = (lSwitch ? lLabel : string.Empty), Name_P = (!lSwitch ? lLabel : string.Empty) });
                 depth -= lSection.Length;
                 // The first section in the Sections order is stretched up to surface. A negative
                 // remainder is clamped to 0 and stops the walk.
@@ -335,7 +335,7 @@ namespace ReportDesigner
                 {
                     depth = 0;
                 }
-                List.Insert(0, new HoleElement() { ID = lSection._Pipe.ID, OD = lSection._Pipe.OD, Depth = depth });
+                lElements.Insert(0, new HoleElement() { ID = lSection._Pipe.ID, OD = lSection._Pipe.OD, Depth = depth });
                 lSwitch = !lSwitch;
                 if (depth <= 0)
                 {
@@ -345,7 +345,7 @@ namespace ReportDesigner
             Series lSeries = new Series(SimulatorModel.Properties.Resources.DrillString, ViewType.RangeArea);
             // The N series plots outer to inner radius and the P series plots inner to outer. This
             // mirrors the string about the axis.
-            List.ForEach(t => lSeries.Points.Add(new SeriesPoint(t.Depth, t.OuterRadius_N, t.InnerRadius_N)));
+            lElements.ForEach(t => lSeries.Points.Add(new SeriesPoint(t.Depth, t.OuterRadius_N, t.InnerRadius_N)));
             lSeries.LabelsVisibility = DevExpress.Utils.DefaultBoolean.True;
             (lSeries.View as RangeAreaSeriesView).Color = System.Drawing.Color.CadetBlue;
             (lSeries.View as RangeAreaSeriesView).Transparency = 70;
@@ -358,7 +358,7 @@ namespace ReportDesigner
             lSeries = new Series(SimulatorModel.Properties.Resources.DrillString, ViewType.RangeArea);
             lSeries.LabelsVisibility = DevExpress.Utils.DefaultBoolean.True;
             lSeries.ShowInLegend = false;
-            List.ForEach(t => lSeries.Points.Add(new SeriesPoint(t.Depth, t.InnerRadius_P, t.OuterRadius_P)));
+            lElements.ForEach(t => lSeries.Points.Add(new SeriesPoint(t.Depth, t.InnerRadius_P, t.OuterRadius_P)));
             (lSeries.View as RangeAreaSeriesView).Color = System.Drawing.Color.CadetBlue;
             (lSeries.View as RangeAreaSeriesView).Transparency = 70;
             (lSeries.View as RangeAreaSeriesView).Marker1Visibility = (lSeries.View as RangeAreaSeriesView).Marker2Visibility = DevExpress.Utils.DefaultBoolean.True;
@@ -475,18 +475,18 @@ namespace ReportDesigner
             // are applied to the report panel. Changing it shifts the rock pictures against the
             // strips.
             double lUnityLbl = 1.049; // На сколько надо умножить dpi, чтобы считать системную координату отвертлой
-            var List = lInfo.axis.Strips.Cast<Strip>().Where(t => t.Tag is Rock);
+            var lRockStrips = lInfo.axis.Strips.Cast<Strip>().Where(t => t.Tag is Rock);
             var lPaneBounds = (lInfo.pane as IPane).MappingBounds.Value;
             // With no strip carrying a rock picture, the container keeps its designed bounds and
             // gets no picture boxes.
-            if (List.Count() == 0)
+            if (lRockStrips.Count() == 0)
                 return;
             lInfo.container.LeftF = Convert.ToSingle(lPaneBounds.Left * lUnityLbl);
             lInfo.container.TopF = Convert.ToSingle(lPaneBounds.Top * lUnityLbl);
             lInfo.container.WidthF = Convert.ToSingle(lPaneBounds.Width * lUnityLbl);
             lInfo.container.HeightF = Convert.ToSingle(lPaneBounds.Height * lUnityLbl);
             lInfo.container.BackColor = System.Drawing.Color.Transparent;
-            foreach (var strip in List)
+            foreach (var strip in lRockStrips)
             {
                 XRPictureBox lPicture = new XRPictureBox();
                 lInfo.container.Controls.Add(lPicture);

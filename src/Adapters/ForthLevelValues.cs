@@ -16,23 +16,23 @@ namespace ReportDesigner.Adapters
             this.Read(dataSource, getValue, inputMatrix[3].Value4, inputMatrix[3].Parameter, v => Value4 = v);
             // Pairs each input value with its result so Min and Max follow the input order, not
             // the result order.
-            var q = new[]
+            var pairs = new[]
             {
                     new KeyValuePair<double?, double?>(inputMatrix[3].Value1, Value1),
                     new KeyValuePair<double?, double?>(inputMatrix[3].Value2, Value2),
                     new KeyValuePair<double?, double?>(inputMatrix[3].Value3, Value3),
                     new KeyValuePair<double?, double?>(inputMatrix[3].Value4, Value4)
                     }.Where(t => t.Key.HasValue);
-            if (q.Count() > 0)
+            if (pairs.Count() > 0)
             {
                 // Min and Max are the results at the lowest and highest input values, not the
                 // smallest and largest results; for inputs 3 and 1 with results 10 and 20, Min is
                 // 20 and Max is 10.
-                var z = q.OrderBy(t => t.Key.Value).ToList();
-                this.Min = z.FirstOrDefault().Value;
-                if (z.Count > 0)
+                var ordered = pairs.OrderBy(t => t.Key.Value).ToList();
+                this.Min = ordered.FirstOrDefault().Value;
+                if (ordered.Count > 0)
                 {
-                    this.Max = z.LastOrDefault().Value;
+                    this.Max = ordered.LastOrDefault().Value;
                 }
             }
         }

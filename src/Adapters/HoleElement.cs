@@ -61,28 +61,28 @@ namespace ReportDesigner.Adapters
         public static void Write(IList<PipeSection> aDataSource, BindingList<HoleElement> aRecipient, double aTotalLength)
         {
             aRecipient.Clear();
-            bool t = false;
+            bool labelOnNegativeSide = false;
             for (int i = aDataSource.Count - 1; i >= 0; i--)
             {
-                PipeSection macro = aDataSource[i];
+                PipeSection section = aDataSource[i];
                 // Zero-length sections are skipped, except the first section, which always gets
                 // drawn.
-                if (macro._Pipe != null && (macro.Length != 0 || macro == aDataSource.FirstOrDefault()))
+                if (section._Pipe != null && (section.Length != 0 || section == aDataSource.FirstOrDefault()))
                 {
-                    var l = System.Math.Min(macro.Length, aTotalLength);
+                    var length = System.Math.Min(section.Length, aTotalLength);
                     if (i == 0)
                     {
                         // The first section takes whatever length remains, so the outline always
                         // reaches depth zero.
-                        l = aTotalLength;
+                        length = aTotalLength;
                     }
 
-                    var s = string.Format("{0} - {1} x {2}", macro._Pipe._PipeType.Name, macro._Pipe.OD, macro._Pipe.ID);
-                    aRecipient.Insert(0, new HoleElement { ID = macro._Pipe.ID, OD = macro._Pipe.OD, Depth = aTotalLength, Name_N = t ? s : string.Empty, Name_P = !t ? s : string.Empty });
-                    aRecipient.Insert(0, new HoleElement { ID = macro._Pipe.ID, OD = macro._Pipe.OD, Depth = aTotalLength - l});
+                    var label = string.Format("{0} - {1} x {2}", section._Pipe._PipeType.Name, section._Pipe.OD, section._Pipe.ID);
+                    aRecipient.Insert(0, new HoleElement { ID = section._Pipe.ID, OD = section._Pipe.OD, Depth = aTotalLength, Name_N = labelOnNegativeSide ? label : string.Empty, Name_P = !labelOnNegativeSide ? label : string.Empty });
+                    aRecipient.Insert(0, new HoleElement { ID = section._Pipe.ID, OD = section._Pipe.OD, Depth = aTotalLength - length});
 
-                    t = !t;
-                    aTotalLength -= l;
+                    labelOnNegativeSide = !labelOnNegativeSide;
+                    aTotalLength -= length;
                     // Stops once the top is reached; the remaining sections would lie above zero.
                     if (aTotalLength <= 0.0)
                     {

@@ -32,15 +32,15 @@ namespace ReportDesigner.Adapters
             PipeSections.Clear();
             // Flips each section so labels alternate between the negative and positive side and do
             // not overlap.
-            bool t = false;
+            bool labelOnNegativeSide = false;
             if (DataSource != null && DataSource.WellConstruction != null)
             {
-                foreach (WCPipeSection macro in DataSource.WellConstruction.PipeSections)
+                foreach (WCPipeSection section in DataSource.WellConstruction.PipeSections)
                 {
-                    var s = string.Format("{0} - {1} x {2}", macro._Pipe._PipeType.Name, macro._Pipe.OD, macro._Pipe.ID);
-                    PipeSections.Add(new HoleElement { ID = macro._Pipe.ID, OD = macro._Pipe.OD, Depth = macro.Top, Name_N = t ? s : string.Empty, Name_P = !t ? s : string.Empty });
-                    PipeSections.Add(new HoleElement { ID = macro._Pipe.ID, OD = macro._Pipe.OD, Depth = macro.Bottom});
-                    t = !t;
+                    var label = string.Format("{0} - {1} x {2}", section._Pipe._PipeType.Name, section._Pipe.OD, section._Pipe.ID);
+                    PipeSections.Add(new HoleElement { ID = section._Pipe.ID, OD = section._Pipe.OD, Depth = section.Top, Name_N = labelOnNegativeSide ? label : string.Empty, Name_P = !labelOnNegativeSide ? label : string.Empty });
+                    PipeSections.Add(new HoleElement { ID = section._Pipe.ID, OD = section._Pipe.OD, Depth = section.Bottom});
+                    labelOnNegativeSide = !labelOnNegativeSide;
                 }
             }
 
@@ -61,13 +61,13 @@ namespace ReportDesigner.Adapters
                 var maxDiameter = DataSource.WellConstruction.HoleSections.Max(h => h.Diameter) * 1.2;
                 // Starts opposite to the pipe labels so the first hole label sits on the other
                 // side from the first pipe label.
-                t = true;
-                foreach (HoleSection macro in DataSource.WellConstruction.HoleSections)
+                labelOnNegativeSide = true;
+                foreach (HoleSection section in DataSource.WellConstruction.HoleSections)
                 {
-                    var s = string.Format("{0} - {1} {2}", converter.ToDescription(macro.SectionType), macro.Diameter, units);
-                    HoleSections.Add(new HoleElement { ID = macro.Diameter, OD = maxDiameter, Depth = macro.Top, Name_N = t ? s : string.Empty, Name_P = !t ? s : string.Empty });
-                    HoleSections.Add(new HoleElement { ID = macro.Diameter, OD = maxDiameter, Depth = macro.Bottom});
-                    t = !t;
+                    var label = string.Format("{0} - {1} {2}", converter.ToDescription(section.SectionType), section.Diameter, units);
+                    HoleSections.Add(new HoleElement { ID = section.Diameter, OD = maxDiameter, Depth = section.Top, Name_N = labelOnNegativeSide ? label : string.Empty, Name_P = !labelOnNegativeSide ? label : string.Empty });
+                    HoleSections.Add(new HoleElement { ID = section.Diameter, OD = maxDiameter, Depth = section.Bottom});
+                    labelOnNegativeSide = !labelOnNegativeSide;
                 }
             }
 
@@ -84,13 +84,13 @@ namespace ReportDesigner.Adapters
                 // whichever is larger; Laminar plus Turbulent always adds up to it. With a mean
                 // critical velocity of 1.5 and a highest mud velocity of 2, the top is 3.
                 var velocity = System.Math.Max(flowLog.Sum(t => t.InsideAnnulas.CriticalVelocity) / flowLog.Count * 2.0, flowLog.Max(t => t.InsideAnnulas.MudVelocity));
-                foreach (DepthData macro in flowLog)
+                foreach (DepthData depthData in flowLog)
                 {
-                    FlowModes.Add(new FlowMode { Depth = macro.MD, Laminar = macro.InsideAnnulas.CriticalVelocity, Turbulent = velocity - macro.InsideAnnulas.CriticalVelocity });
+                    FlowModes.Add(new FlowMode { Depth = depthData.MD, Laminar = depthData.InsideAnnulas.CriticalVelocity, Turbulent = velocity - depthData.InsideAnnulas.CriticalVelocity });
                     // The point at or below bit depth is still added, so the plot reaches the bit
                     // before the loop stops. With no well construction there is no bit, and every
                     // point is added.
-                    if (macro._MD >= DataSource.WellConstruction?._BitDepth)
+                    if (depthData._MD >= DataSource.WellConstruction?._BitDepth)
                     {
                         break;
                     }
