@@ -140,13 +140,11 @@ namespace ReportDesigner
                     }
                     foreach (Strip lStrip in aAxis.Strips)
                     {
-                        var ls = lStrip;
-                        Localize(lStrip.LegendText, v => ls.LegendText = v);
+                        Localize(lStrip.LegendText, v => lStrip.LegendText = v);
                     }
                     foreach (ConstantLine lCS in aAxis.ConstantLines)
                     {
-                        var lcs = lCS;
-                        Localize(lCS.Title.Text, v => lcs.Title.Text = v);
+                        Localize(lCS.Title.Text, v => lCS.Title.Text = v);
                     }
                 };
                 processAxis((control.Diagram as XYDiagram).AxisX);
@@ -161,8 +159,7 @@ namespace ReportDesigner
                 }
                 foreach (Series lSeries in control.Series)
                 {
-                    var ls = lSeries;
-                    Localize(lSeries.LegendTextPattern, v => ls.LegendTextPattern = v);
+                    Localize(lSeries.LegendTextPattern, v => lSeries.LegendTextPattern = v);
                 }
             }
         }
@@ -245,8 +242,7 @@ namespace ReportDesigner
             }
             foreach (var p in Parameters)
             {
-                var Param = p;
-                Localize(Param.Description, v => Param.Description = v);
+                Localize(p.Description, v => p.Description = v);
             }
         }
 
@@ -273,8 +269,7 @@ namespace ReportDesigner
             // Localization of parameters description
             foreach (var lpi in parametersInfo)
             {
-                var lp = lpi;
-                Localize(lpi.Parameter.Description, v => lp.Parameter.Description = v);
+                Localize(lpi.Parameter.Description, v => lpi.Parameter.Description = v);
             }
         }
 

@@ -113,7 +113,7 @@ namespace ReportDesigner {
                 BuildDataLevels(lOwnerShipProperty.PropertyType.GetProperty("Owner").PropertyType);
                 // Calls GetList through reflection with the parent selection, then keeps only
                 // items of aDataSourceType or its subclasses.
-                Func<CustomEFObject, IList<CustomEFObject>> lGetObjects = aObject => (lOwnerShip.GetType().GetMethod("GetList", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(lOwnerShip, new object[] { aObject as CustomEFObject }) as IEnumerable<CustomEFObject>).Where(t => t.GetType().Equals(aDataSourceType) || t.GetType().IsSubclassOf(aDataSourceType)).ToList();
+                Func<CustomEFObject, IList<CustomEFObject>> lGetObjects = aObject => (lOwnerShip.GetType().GetMethod("GetList", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(lOwnerShip, new object[] { aObject }) as IEnumerable<CustomEFObject>).Where(t => t.GetType().Equals(aDataSourceType) || t.GetType().IsSubclassOf(aDataSourceType)).ToList();
                 dataLevels.Add(new DataLevel() { GetObjects = lGetObjects });
             }
         }

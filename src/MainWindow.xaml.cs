@@ -310,7 +310,7 @@ namespace ReportDesigner {
         }
 
         private void openDataSource() {
-            ObjectDataSource lODS = (ReportDesigner.ActiveDocument.Report as XtraReport).DataSource as ObjectDataSource;
+            ObjectDataSource lODS = ReportDesigner.ActiveDocument.Report.DataSource as ObjectDataSource;
             // A report without an object data source has no object to pick.
             if(lODS == null)
                 return;

@@ -84,8 +84,7 @@ namespace ReportDesigner
         /// </summary>
         public static void RegisterType(Type type, Type parent = null)
         {
-            ReportType rt = null;
-            rt = registeredTypes.FirstOrDefault(t => t._Type == parent);
+            ReportType rt = registeredTypes.FirstOrDefault(t => t._Type == parent);
             registeredTypes.Add(new ReportType(type, rt));
         }
 

@@ -160,10 +160,9 @@ namespace ReportDesigner
         #region RheologyTable_BeforePrint
         public static void RheologyTable_BeforePrint(FluidProperties fluidProperties, XRTable table, int fromRow)
         {
-            FluidProperties lFluidProperties = fluidProperties;
-            if (lFluidProperties != null)
+            if (fluidProperties != null)
             {
-                var lData = new RheologyToListConverter().Convert((fluidProperties as FluidProperties).Rheology, null, null, null) as RheologyToListConverter.RheologyParameters;
+                var lData = new RheologyToListConverter().Convert(fluidProperties.Rheology, null, null, null) as RheologyToListConverter.RheologyParameters;
                 if (lData != null)
                 {
                     int lRow = fromRow;
@@ -211,10 +210,9 @@ namespace ReportDesigner
 
         public static void HCSummaryTable_BeforePrint(SimulationProcess dataSource, XRTable table, int fromRow, int toRow)
         {
-            SimulationProcess lSimulationProcess = dataSource;
-            if (lSimulationProcess == null)
+            if (dataSource == null)
                 return;
-            FillTable<CuttingsBedInterval>(new BedHeightToIntervalsConverter().Convert(lSimulationProcess.DataByDepth, null, null, null) as IEnumerable<CuttingsBedInterval>, table, fromRow, toRow, t => t.Interval, t =>t.Height);
+            FillTable<CuttingsBedInterval>(new BedHeightToIntervalsConverter().Convert(dataSource.DataByDepth, null, null, null) as IEnumerable<CuttingsBedInterval>, table, fromRow, toRow, t => t.Interval, t =>t.Height);
         }
         #endregion
         #region Get3d
@@ -242,7 +240,7 @@ namespace ReportDesigner
                 // Phases with zero or negative length are skipped.
                 if (phase._Bottom > phase._Top)
                 {
-                    Series lSeries = (template as ChartElement).Clone() as Series;
+                    Series lSeries = template.Clone() as Series;
                     lSeries.Visible = true;
                     chart.Series.Add(lSeries);
                     (lSeries.View as BarSeriesView).AxisY = (template.View as BarSeriesView).AxisY;
@@ -267,7 +265,7 @@ namespace ReportDesigner
                 // Phases that pump no volume are skipped.
                 if (phase.VolumeToBePumped > 0)
                 {
-                    Series lSeries = (template as ChartElement).Clone() as Series;
+                    Series lSeries = template.Clone() as Series;
                     lSeries.Visible = true;
                     chart.Series.Add(lSeries);
                     lSeries.CrosshairLabelPattern = "{}{S}";
@@ -376,7 +374,7 @@ namespace ReportDesigner
         }
         public static void AddLithology(DrillingInterval DataSource, double depth, XRPanel container, XRChart chart, string pane, string axis)
         {
-            XYDiagramPaneBase lPane = String.IsNullOrEmpty(pane) ? ((chart.Diagram as XYDiagram) as XYDiagram2D).DefaultPane : ((chart.Diagram as XYDiagram) as XYDiagram2D).Panes.GetPaneByName(pane);
+            XYDiagramPaneBase lPane = String.IsNullOrEmpty(pane) ? (chart.Diagram as XYDiagram).DefaultPane : (chart.Diagram as XYDiagram).Panes.GetPaneByName(pane);
             AxisXBase lAxis = String.IsNullOrEmpty(axis) ? (chart.Diagram as XYDiagram).AxisX : (chart.Diagram as XYDiagram).SecondaryAxesX.GetAxisByName(axis);
 
             // Strips are rebuilt on every call. The strip axis is pinned to the primary X axis
@@ -530,7 +528,7 @@ namespace ReportDesigner
                     Series lSeries = (aChart as XRChart).GetSeriesByName(aSeries);
                     System.Drawing.Color lColor = System.Drawing.Color.Empty;
 
-                    if ((lSeries.View as SeriesViewBase) is LineSeriesView && (lSeries.View as LineSeriesView).Color != System.Drawing.Color.Empty)
+                    if (lSeries.View is LineSeriesView && (lSeries.View as LineSeriesView).Color != System.Drawing.Color.Empty)
                     {
                         lColor = (lSeries.View as LineSeriesView).Color;
                     }
@@ -541,8 +539,8 @@ namespace ReportDesigner
                         // series count.
                         lColor = (aChart as XRChart).GetPaletteEntries((aChart as XRChart).Series.Count)[(aChart as XRChart).Series.IndexOf(lSeries)].Color;
                     }
-                    AxisLabel lLabel = (lAxis as Axis2D).Label;
-                    (lAxis as Axis2D).Title.TextColor = (lAxis as Axis2D).Color = lColor;
+                    AxisLabel lLabel = lAxis.Label;
+                    lAxis.Title.TextColor = lAxis.Color = lColor;
                     lLabel.TextColor = lColor;
                 }
             }
@@ -559,7 +557,7 @@ namespace ReportDesigner
             public static void SetPaneVisibilityBasedOnParameter(XRChart chart, string pane, string parameter)
             {
                 XtraReport lReport = GetReport(chart);
-                var lPane = String.IsNullOrEmpty(pane) ? ((chart.Diagram as XYDiagram) as XYDiagram2D).DefaultPane : ((chart.Diagram as XYDiagram) as XYDiagram2D).Panes.GetPaneByName(pane);
+                var lPane = String.IsNullOrEmpty(pane) ? (chart.Diagram as XYDiagram).DefaultPane : (chart.Diagram as XYDiagram).Panes.GetPaneByName(pane);
                 lPane.Visible = (bool)lReport.Parameters[parameter].Value;
             }
         }

@@ -125,7 +125,7 @@ namespace ReportDesigner.Adapters
 
         private Series InitializeSeries(MudPortion aMudPortion, XRChart chart)
         {
-            var series = new Series(string.Empty, ViewType.RangeArea) as Series;
+            var series = new Series(string.Empty, ViewType.RangeArea);
             (series.View as RangeAreaSeriesView).Marker1Visibility = DefaultBoolean.False;
             (series.View as RangeAreaSeriesView).Marker2Visibility = DefaultBoolean.False;
             series.LabelsVisibility = DefaultBoolean.False;
