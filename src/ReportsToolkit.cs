@@ -417,9 +417,9 @@ namespace ReportDesigner
                 double lTVDDepth = 0;
                 // depth is converted to source units for the wellbore lookups. It stays in display
                 // units for the final strip bottom.
-                double lDepth = UnitSystem.ToSource(depth, 1000L);
+                double lDepth = UnitSystem.ToSource(depth, DomainIds.Length);
                 lTVDDepth = DataSource.Wellbore.GetTVD(lDepth);
-                lTVDDepth = DataSource.GetMeasured(lTVDDepth, 1000L);
+                lTVDDepth = DataSource.GetMeasured(lTVDDepth, DomainIds.Length);
                 foreach (Stratum lStratum in DataSource.Project.Lithology)
                 {
                     double lTop = lStratum.Top;
@@ -429,7 +429,7 @@ namespace ReportDesigner
                     if (lTop >= lTVDDepth)
                         break;
 
-                    lTop = DataSource.GetMeasured(DataSource.Wellbore.GetMD(lStratum._Top, lDepth), 1000L);
+                    lTop = DataSource.GetMeasured(DataSource.Wellbore.GetMD(lStratum._Top, lDepth), DomainIds.Length);
                     // The stratum that contains the current depth is cut off at the drilled depth,
                     // not at its own bottom.
                     if (lBottom >= lTVDDepth)
@@ -438,7 +438,7 @@ namespace ReportDesigner
                     }
                     else
                     {
-                        lBottom = DataSource.GetMeasured(DataSource.Wellbore.GetMD(lStratum._Bottom, lDepth), 1000L);
+                        lBottom = DataSource.GetMeasured(DataSource.Wellbore.GetMD(lStratum._Bottom, lDepth), DomainIds.Length);
                     }
                     // Empty intervals and strata lying wholly above RKB depth get no strip. The
                     // remaining tops are clamped so they don't overlap the air and water strips.
